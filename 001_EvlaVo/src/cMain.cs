@@ -271,9 +271,6 @@ namespace EvlaVo
         {
             // Get the subdirectories for the specified directory.
             DirectoryInfo dir = new DirectoryInfo(sourceDirName);
-            // GetDirectories runs before the Exists check, so a missing source throws here from
-            // the framework and the custom message below is never reached.
-            DirectoryInfo[] dirs = dir.GetDirectories();
 
             if (!dir.Exists)
             {
@@ -281,6 +278,7 @@ namespace EvlaVo
                     "Source directory does not exist or could not be found: "
                     + sourceDirName);
             }
+            DirectoryInfo[] dirs = dir.GetDirectories();
 
             // If the destination directory doesn't exist, create it. 
             if (!Directory.Exists(destDirName))
