@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using EvlaVo;
+using Microsoft.Win32;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -74,6 +75,40 @@ namespace Tests
             Assert.True(File.Exists(P("dest", "b.log")));
             Assert.False(Directory.Exists(P("dest", "sub")));
             Assert.Throws<DirectoryNotFoundException>(() => lib.CopyAllFilesInFolder(P("none"), P("dest")));
+        }
+
+        [Fact]
+        public void RegistryExportAndImportRoundTripThroughRegedit()
+        {
+            const string path = @"Software\EvlaVoTests";
+            string file = P("export.reg");
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(path))
+            {
+                key.SetValue("Name", @"a ""quoted"" C:\path");
+                key.SetValue("Count", 10, RegistryValueKind.DWord);
+                using (RegistryKey sub = key.CreateSubKey("sub")) sub.SetValue("", "default");
+            }
+            try
+            {
+                Assert.True(lib.registryExportPart(file, @"HKEY_CURRENT_USER\" + path));
+                string text = File.ReadAllText(file);
+                Assert.Contains(@"""Count""=dword:0000000a", text);
+                Assert.Contains(@"[HKEY_CURRENT_USER\Software\EvlaVoTests\sub]", text);
+
+                Registry.CurrentUser.DeleteSubKeyTree(path);
+                Assert.True(lib.registryImport(file));
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(path))
+                using (RegistryKey sub = key.OpenSubKey("sub"))
+                {
+                    Assert.Equal(@"a ""quoted"" C:\path", key.GetValue("Name"));
+                    Assert.Equal(10, key.GetValue("Count"));
+                    Assert.Equal("default", sub.GetValue(""));
+                }
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(path, false);
+            }
         }
 
         [Fact]
