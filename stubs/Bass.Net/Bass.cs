@@ -31,7 +31,7 @@ namespace Un4seen.Bass
     public static class Bass
     {
         /// <summary>Number of mono samples that the visuals read at the play position.</summary>
-        internal const int WindowSize = 1024;
+        const int WindowSize = 1024;
 
         class Channel
         {
