@@ -96,7 +96,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AFileThatIsNotAnMp3ShowsTheErrorBox()
+        public void AFileThatIsNotAnMp3ShowsTheErrorBoxAndFreesBass()
         {
             string text = Path.GetTempFileName();
             string shown = null;
@@ -108,11 +108,17 @@ namespace Tests
                     {
                         shown = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
                         box.Close();
-                    }));
+                    }),
+                    form =>
+                    {
+                        Assert.True(Get<Button>(form, "btnPreviewStart").Enabled);
+                        Assert.False(Get<Button>(form, "btnStopMP3").Enabled);
+                    });
+                Run(new[] { Tone }, form => Click(form, "btnPreviewStart", true));
             }
             finally
             {
-                // the window leaves BASS initialised after a failed stream
+                // in case a failed stream left BASS initialised
                 Bass.BASS_Free();
                 File.Delete(text);
             }

@@ -180,6 +180,9 @@ namespace VP4_UtilityBelt
                 else
                 {
                     MessageBox.Show("" + Bass.BASS_ErrorGetCode(), "Error playing MP3!", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    // Nothing plays, so BASS is freed and Start stays enabled for another try.
+                    Bass.BASS_Free();
+                    return;
                 }
 
                 btnStopMP3.Enabled = true;
@@ -212,6 +215,8 @@ namespace VP4_UtilityBelt
         private void timerVisual_Tick(object sender, EventArgs e)
         {
             // vis holds the combo index; an index outside 0 to 8 leaves the picture unchanged.
+            // The picture of the last tick is disposed once a new one replaces it.
+            Image lastImage = pbVisual.Image;
             switch (vis)
             {
                 case 0:
@@ -242,6 +247,7 @@ namespace VP4_UtilityBelt
                     pbVisual.Image = myVis.CreateWaveForm(stream, pbVisual.Width, pbVisual.Height, Color.Lime, Color.Red, Color.White, Color.Black, 2, false, false, false);
                     break;
             }
+            if (lastImage != null && lastImage != pbVisual.Image) lastImage.Dispose();
         }
 
         // -----------------------------
