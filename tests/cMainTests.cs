@@ -75,6 +75,8 @@ namespace Tests
             Assert.True(File.Exists(P("dest", "b.log")));
             Assert.False(Directory.Exists(P("dest", "sub")));
             Assert.Throws<DirectoryNotFoundException>(() => lib.CopyAllFilesInFolder(P("none"), P("dest")));
+            using (new FileStream(P("dest", "a.txt"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Assert.Throws<IOException>(() => lib.CopyAllFilesInFolder(P("src"), P("dest")));
         }
 
         [Fact]

@@ -221,9 +221,9 @@ namespace EvlaVo
                 // argument each.
                 regProcess = Process.Start("regedit.exe", "/e " + CommandLineArgs + " " + RegKey);
                 // Waiting makes sure the export file is complete before this method returns.
-                // Regedit's exit code is not read, so true is returned whether or not the export
-                // worked.
+                // Regedit's exit code is non-zero when the export failed, and false is returned.
                 if (regProcess != null) regProcess.WaitForExit();
+                if (regProcess != null && regProcess.ExitCode != 0) return false;
             }
             finally
             {
@@ -246,10 +246,11 @@ namespace EvlaVo
             {
                 regProcess.StartInfo.FileName = "regedit.exe";
                 regProcess.StartInfo.UseShellExecute = false;
-                // The /s switch imports without a confirmation prompt. Like the export, the result
-                // is true no matter what regedit did.
+                // The /s switch imports without a confirmation prompt. Like the export, a non-zero
+                // exit code from regedit returns false.
                 regProcess = Process.Start("regedit.exe", "/s " + '"' + LoadPath + '"');
                 if (regProcess != null) regProcess.WaitForExit();
+                if (regProcess != null && regProcess.ExitCode != 0) return false;
             }
             finally
             {
@@ -332,10 +333,9 @@ namespace EvlaVo
             }
             catch (Exception)
             {
-                // Every error, including access denied or a file in use, is rethrown as
-                // DirectoryNotFoundException with no message or inner exception, and files copied
-                // before the error stay in place.
-                throw new DirectoryNotFoundException();
+                // Every error, including access denied or a file in use, is rethrown as it was
+                // thrown, and files copied before the error stay in place.
+                throw;
             }
         }
 
