@@ -52,8 +52,7 @@ namespace EvlaVo
             folder.Description = text;
             folder.ShowNewFolderButton = false;
             folder.RootFolder = rootLocation;
-            DialogResult DialogOpenResult = folder.ShowDialog();
-            if (DialogOpenResult == DialogResult.OK)
+            if (folder.ShowDialog() == DialogResult.OK)
             {
                 return folder.SelectedPath;
             }
@@ -77,8 +76,7 @@ namespace EvlaVo
             // Setting SelectedPath opens the dialog at this folder while RootFolder keeps its
             // default, so the user can still browse above it.
             folder.SelectedPath = rootLocation;
-            DialogResult DialogOpenResult = folder.ShowDialog();
-            if (DialogOpenResult == DialogResult.OK)
+            if (folder.ShowDialog() == DialogResult.OK)
             {
                 return folder.SelectedPath;
             }
@@ -100,8 +98,7 @@ namespace EvlaVo
             // The special folder is resolved to a real path because InitialDirectory needs a path,
             // not an enum value.
             file.InitialDirectory = Environment.GetFolderPath(rootLocation);
-            DialogResult DialogOpenResult = file.ShowDialog();
-            if (DialogOpenResult == DialogResult.OK)
+            if (file.ShowDialog() == DialogResult.OK)
             {
                 return file.FileName;
             }
@@ -125,8 +122,7 @@ namespace EvlaVo
             // The filter uses the "Description|*.ext" pair format; a badly formed string makes the
             // setter throw before the dialog is shown.
             file.Filter = filter;
-            DialogResult DialogOpenResult = file.ShowDialog();
-            if (DialogOpenResult == DialogResult.OK)
+            if (file.ShowDialog() == DialogResult.OK)
             {
                 return file.FileName;
             }
@@ -148,8 +144,7 @@ namespace EvlaVo
             file.Title = text;
             file.InitialDirectory = rootLocation;
             file.Filter = filter;
-            DialogResult DialogOpenResult = file.ShowDialog();
-            if (DialogOpenResult == DialogResult.OK)
+            if (file.ShowDialog() == DialogResult.OK)
             {
                 return file.FileName;
             }
@@ -208,8 +203,6 @@ namespace EvlaVo
         /// <returns></returns>
         public bool registryExportPart(string SavePath, string RegKey)
         {
-            string CommandLineArgs;
-            CommandLineArgs = '"' + SavePath + '"';
             RegKey = '"' + RegKey + '"';
             Process regProcess = new Process();
             try
@@ -219,7 +212,7 @@ namespace EvlaVo
                 // Process.Start returns a new Process, so the StartInfo settings made above are
                 // not used by this call. Quotes are added so paths and keys with spaces stay one
                 // argument each.
-                regProcess = Process.Start("regedit.exe", "/e " + CommandLineArgs + " " + RegKey);
+                regProcess = Process.Start("regedit.exe", "/e " + '"' + SavePath + '"' + " " + RegKey);
                 // Waiting makes sure the export file is complete before this method returns.
                 // Regedit's exit code is non-zero when the export failed, and false is returned.
                 if (regProcess != null) regProcess.WaitForExit();
